@@ -79,12 +79,15 @@ namespace KNmEntidBD
         }
 
         /// <summary>
-        /// Also called by InicializaServer. Each call replaces com with a new channel.
+        /// Also called by InicializaServer. Each call aborts the previous channel, which may be
+        /// faulted, and replaces com with a new one.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<KNmEntidBD.ServiceReference.IKNmEntidWCF>(valueA, valueB).Channel;
         }
 

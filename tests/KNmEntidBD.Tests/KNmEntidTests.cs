@@ -2,7 +2,9 @@ namespace KNmEntidBD.Tests
 {
     using System;
     using System.IO;
+    using System.Linq;
     using System.Net;
+    using System.Net.NetworkInformation;
     using System.Net.Sockets;
     using System.Runtime.InteropServices;
     using System.ServiceModel;
@@ -182,6 +184,16 @@ namespace KNmEntidBD.Tests
             entid.Dispose();
             COMException e = Assert.Throws<COMException>(() => entid.GenerarRMT(new object[0]));
             Assert.Contains("Dispose", e.Message);
+        }
+
+        [Fact]
+        public void Set_Appserver_again_closes_the_previous_channel()
+        {
+            Login();
+            entid.Set_Appserver("localhost", port.ToString());
+            Login();
+            Assert.Equal(1, IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections()
+                .Count(c => c.RemoteEndPoint.Port == port && c.State == TcpState.Established));
         }
 
         [Fact]
