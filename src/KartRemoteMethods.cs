@@ -16,7 +16,7 @@ namespace KNmEntidBD
     [ComVisible(true)]
     public interface IKNmEntid
     {        
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
@@ -50,8 +50,8 @@ namespace KNmEntidBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
         /// <summary>
         /// Text appended when a timeout or a lost connection is reported to the client instead of
@@ -71,7 +71,7 @@ namespace KNmEntidBD
             // Rebuilds the channel from the stored Set_Appserver values and logs in again with the
             // stored input. This only works after both methods have run once. Only a return code
             // of 1 counts as failure, so a login that returns 0 does not throw here.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {                
                 throw new COMException(g_Txterror);
@@ -82,13 +82,13 @@ namespace KNmEntidBD
         /// Also called by InicializaServer. Each call aborts the previous channel, which may be
         /// faulted, and replaces com with a new one.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<KNmEntidBD.ServiceReference.IKNmEntidWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<KNmEntidBD.ServiceReference.IKNmEntidWCF>(host, port).Channel;
         }
 
         #region IAppSever Members
