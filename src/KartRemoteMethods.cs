@@ -88,10 +88,10 @@ namespace KNmEntidBD
             g_port = port;
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<KNmEntidBD.ServiceReference.IKNmEntidWCF>(host, port).Channel;
+            com = new ServiceWrapper<IKNmEntidWCF>(host, port).Channel;
         }
 
-        #region IAppSever Members
+        #region IAppServer Members
 
         /// <summary>
         /// FaultException derives from CommunicationException, so its catch must stay above the
