@@ -171,7 +171,7 @@ namespace KNmEntidBD
                 Params = "";
             }
             object[] param;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 param = (object[])Params;
             }
