@@ -377,9 +377,9 @@ namespace KNmEntidBD
                 object[] data_in = (object[])p_data_in;               
                 object[] data_out;
                 
-                int cpu = com.ProgramLogin(data_in, out data_out, out p_txtError);
+                int result = com.ProgramLogin(data_in, out data_out, out p_txtError);
                 p_data_out = data_out;
-                return cpu;
+                return result;
               
             }
             catch (FaultException e)
@@ -427,9 +427,9 @@ namespace KNmEntidBD
             {
                 
                 object[] data_out;
-                int cpu = com.Generic(data_in, out data_out);
+                int result = com.Generic(data_in, out data_out);
                 pDataOUT = data_out;
-                return cpu;
+                return result;
             }
             catch (FaultException e)
             {
@@ -539,8 +539,7 @@ namespace KNmEntidBD
             try
             {
                 object[] data_in = (object[])pDataIN;
-                int cpu = com.GenerarRMT(data_in);
-                return cpu;
+                return com.GenerarRMT(data_in);
 
             }
             catch (FaultException e)
@@ -597,9 +596,9 @@ namespace KNmEntidBD
                 object[] data_in = (object[])pDataIN;
                 object[] data_out;
                 
-                int cpu = com.EjecutarSQL(data_in, out data_out, out pStError);                
+                int result = com.EjecutarSQL(data_in, out data_out, out pStError);                
                 pDataOUT = data_out;
-                return cpu;
+                return result;
 
             }
             catch (FaultException e)
@@ -614,9 +613,9 @@ namespace KNmEntidBD
                 object[] data_in = (object[])pDataIN;
                 object[] data_out;
                 
-                int cpu = com.EjecutarSQL(data_in, out data_out, out pStError);                
+                int result = com.EjecutarSQL(data_in, out data_out, out pStError);                
                 pDataOUT = data_out;
-                return cpu;
+                return result;
             }
             catch (TimeoutException)
             {
@@ -624,9 +623,9 @@ namespace KNmEntidBD
                 object[] data_in = (object[])pDataIN;
                 object[] data_out;
                 
-                int cpu = com.EjecutarSQL(data_in, out data_out, out pStError);                
+                int result = com.EjecutarSQL(data_in, out data_out, out pStError);                
                 pDataOUT = data_out;
-                return cpu;
+                return result;
             }
             catch (Exception e)
             {                
